@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FireFormCode;
+using FireFormData.Forms2026;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2026;
+
+namespace FireFormPDF.Forms2026;
+
+/// <summary>
+/// Print layout for the 1098-T face. It has one form slot per page, so every form gets its own page
+/// in both modes.
+/// </summary>
+[FormType("1098-T")]
+[FormYear(2026)]
+[Print("5181-1098T-2026-FrVwng.pdf")]
+public class Print_5181_1098T_2026_FrVwng : IPrint, IPhysicalPrint {
+  public const string RESOURCE_NAME = "7e117049-1829-4231-abb6-ec6cb36f965d";
+  public const int FORMS_PER_PAGE = 1;
+
+  /// <summary>
+  /// Keeps only the objects that implement I_1098_T and drops the rest quietly. Input order is
+  /// kept.
+  /// </summary>
+  public System.Collections.Generic.List<I_1098_T> ExtractOperableItems(List<Object> objects) {
+    Type interfaceType = typeof(I_1098_T);
+    return objects.Where(q=>interfaceType.IsAssignableFrom(q.GetType()))
+        .Select(q=>(I_1098_T)q).ToList();
+  }// end ExtractOperableItems()
+
+
+  /// <summary>
+  /// Fills the embedded layout and returns the PDF in memory. Throws if no item in forms implements
+  /// I_1098_T.
+  /// </summary>
+  public Stream PrintToPDF(List<Object> forms, PrintParameters parameters) {
+    var operableForms = ExtractOperableItems(forms);
+    if(operableForms.Count == 0) {
+      throw new Exception("No printable forms found");
+    }// end if()
+
+    var parameterData = new List<List<FieldData>>();
+    foreach(var formInterface in operableForms) {
+      // The field mapping comes from the concrete _1098_T class.
+      var formData = (object)formInterface as _1098_T;
+      var destinationData = formData.ToFieldData();
+      parameterData.Add(destinationData);
+    }// end foreach()
+
+    // The 1 passed here matches FORMS_PER_PAGE. With 3 forms, the result is 3 pages, each with
+    // slot-1 field names.
+    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+
+    Assembly asm = Assembly.GetExecutingAssembly();
+    var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+    var generate = new Generate(stream, parameters.IsDraft, parameters.PrintType==PrintParameters.PrintTypeEnum.Interactive);
+    foreach(var formData in fillData) {
+      generate.ApplyDataToPage(formData);
+    }// end foreach()
+    // The bytes are copied into memory so the temp file can be deleted before the stream is
+    // returned.
+    var tempPath = Path.GetTempFileName();
+    generate.Save(tempPath);
+
+    var output = new MemoryStream(File.ReadAllBytes(tempPath));
+    output.Position=0;
+    File.Delete(tempPath);
+    return output;
+  }// end PrintToPDF()
+
+
+  /// <summary>
+  /// Same fill as PrintToPDF, but the pages go to the printer through Render with the pre-printed
+  /// stock offsets.
+  /// </summary>
+  public void Print(List<object> forms, PrintParameters parameters) {
+    var operableForms = ExtractOperableItems(forms);
+    if(operableForms.Count == 0) {
+      throw new Exception("No printable forms found");
+    }// end if()
+
+    var parameterData = new List<List<FieldData>>();
+    foreach(var formInterface in operableForms) {
+      var formData = (object)formInterface as _1098_T;
+      var destinationData = formData.ToFieldData();
+      parameterData.Add(destinationData);
+    }// end foreach()
+
+    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+
+    Assembly asm = Assembly.GetExecutingAssembly();
+    var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+    var generate = new Generate(stream, parameters.IsDraft, parameters.PrintType==PrintParameters.PrintTypeEnum.Interactive);
+    foreach(var formData in fillData) {
+      generate.ApplyDataToPage(formData);
+    }// end foreach()
+    var paths = generate.SaveToFiles();
+
+    var render = new Render(paths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+    render.PrintPdf();
+  }// end Print()
+
+
+  /// <summary>
+  /// Builds one field list per page. Names with "#" get the slot number added, so with one slot
+  /// "Box1#" always becomes "Box1#1".
+  /// </summary>
+  private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage, List<FieldData> defaultData) {
+    var filledData = new List<List<FieldData>>();
+    if(sameRecipientPerPage) {
+      foreach(var parameterData in data) {
+        var page = new List<FieldData>();
+        for(int formNo = 1;formNo<=numberOfFormsPerPage;++formNo) {
+          foreach(var fieldData in parameterData) {
+            // Clone keeps the renaming from changing the caller's FieldData.
+            var newFieldData = fieldData.Clone();
+            if(newFieldData.Name.Contains("#")) {
+              newFieldData.Name = newFieldData.Name+formNo;
+            }// end if()
+            page.Add(newFieldData);
+          }// end foreach()
+
+          if(defaultData.Count>0) {
+            page.AddRange(defaultData);
+          }// end if()
+        }// end for()
+        filledData.Add(page);
+      }//end foreach()
+      return filledData;
+    }// end if()
+
+    int formNo2 = 1;
+    var page2 = new List<FieldData>();
+    foreach(var parameterData in data) {
+      foreach(var fieldData in parameterData) {
+        var newFieldData = fieldData.Clone();
+        if(newFieldData.Name.Contains("#")) {
+          newFieldData.Name = newFieldData.Name+formNo2;
+        }// end if()
+        page2.Add(newFieldData);
+      }// end foreach()
+
+      if(defaultData.Count > 0) {
+        // Only default fields whose names end with the slot number are added. Here that slot is
+        // always "1".
+        var formSpecificData = defaultData.Where(q=>q.Name.EndsWith(formNo2.ToString())).ToList();
+        page2.AddRange(formSpecificData);
+      }// end if()
+
+      if(formNo2>=numberOfFormsPerPage) {
+        filledData.Add(page2);
+        // The counter is set to 0 because the increment below brings it back to 1 for the next
+        // page.
+        formNo2=0;
+        page2 = new List<FieldData>();
+      }// end if()
+      formNo2++;
+    }// end foreach()
+
+    // Adds a last page that is still open.
+    if(page2.Count>0) {
+      filledData.Add(page2);
+    }// end if()
+
+    return filledData;
+  }// end FillFormsData()
+
+
+}//end class
