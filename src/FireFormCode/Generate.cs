@@ -49,6 +49,7 @@ public class Generate {
     }// end foreach()
 
     var copy = PdfReader.Open(new MemoryStream(_template), PdfDocumentOpenMode.Modify);
+    SetPrintableOptions(copy);
     foreach(var page in copy.Pages) {
       using(var graphics = XGraphics.FromPdfPage(page)) {
         var annotations = page.Elements.GetArray("/Annots");
@@ -94,6 +95,7 @@ public class Generate {
   /// </summary>
   public void Save(string path) {
     var document = new PdfDocument();
+    SetPrintableOptions(document);
     var fields = new PdfArray(document);
     for(int copyNo = 1; copyNo <= _copies.Count; ++copyNo) {
       var copy = PdfReader.Open(new MemoryStream(_copies[copyNo - 1]), PdfDocumentOpenMode.Import);
@@ -151,6 +153,19 @@ public class Generate {
     }// end foreach()
     return paths;
   }// end SaveToFiles()
+
+
+  /// <summary>
+  /// Streams are written uncompressed, since the deflate streams of this PDFsharp build fail their
+  /// checksum in stricter readers (qpdf, Ghostscript). No page transparency group is written: the
+  /// print path (CUPS) wraps each page in a form, and Ghostscript turns the text of a transparency
+  /// group into outlines, which then no longer reads as text.
+  /// </summary>
+  internal static void SetPrintableOptions(PdfDocument document) {
+    document.Options.NoCompression = true;
+    document.Options.CompressContentStreams = false;
+    document.Options.ColorMode = PdfColorMode.Undefined;
+  }// end SetPrintableOptions()
 
 
   private static PdfReference AddObject(PdfDocument document, PdfDictionary dictionary) {

@@ -56,6 +56,7 @@ public class Render {
   /// </summary>
   private void Shift(string source, string destination) {
     var document = new PdfDocument();
+    Generate.SetPrintableOptions(document);
     using(var form = XPdfForm.FromFile(source)) {
       for(int pageNo = 1; pageNo <= form.PageCount; ++pageNo) {
         form.PageNumber = pageNo;
