@@ -50,8 +50,15 @@ public class Generate {
 
     var copy = PdfReader.Open(new MemoryStream(_template), PdfDocumentOpenMode.Modify);
     SetPrintableOptions(copy);
+    var font = new XFont(DejaVuFontResolver.FamilyName, 8);
     foreach(var page in copy.Pages) {
       using(var graphics = XGraphics.FromPdfPage(page)) {
+        // The mark is opaque and drawn first, under the values: transparency would make the print
+        // path turn the page's text into outlines.
+        if(_isDraft) {
+          graphics.DrawString("DRAFT", new XFont(DejaVuFontResolver.FamilyName, 96), new XSolidBrush(XColor.FromArgb(255, 235, 190, 190)),
+            new XRect(0, 0, page.Width.Point, page.Height.Point), XStringFormats.Center);
+        }// end if()
         var annotations = page.Elements.GetArray("/Annots");
         for(int i = 0; annotations != null && i < annotations.Elements.Count; i++) {
           var field = annotations.Elements.GetDictionary(i);
@@ -63,16 +70,12 @@ public class Generate {
           }
           else {
             var rect = field.Elements.GetRectangle("/Rect");
-            graphics.DrawString(text, new XFont(DejaVuFontResolver.FamilyName, 8), XBrushes.Black,
+            graphics.DrawString(text, font, XBrushes.Black,
               new XRect(rect.X1 + 2, page.Height.Point - rect.Y2, rect.Width - 4, rect.Height), XStringFormats.CenterLeft);
           }// end if()
         }// end for()
         if(!_interactive) {
           page.Elements.Remove("/Annots");
-        }// end if()
-        if(_isDraft) {
-          graphics.DrawString("DRAFT", new XFont(DejaVuFontResolver.FamilyName, 96), new XSolidBrush(XColor.FromArgb(90, 200, 0, 0)),
-            new XRect(0, 0, page.Width.Point, page.Height.Point), XStringFormats.Center);
         }// end if()
       }// end using()
     }// end foreach()
