@@ -1,3 +1,4 @@
+// Part of SqlServerStandIn, a stand-in for SQL Server that runs only this project's own statements.
 using System;
 using System.Collections.Generic;
 using System.IO;
