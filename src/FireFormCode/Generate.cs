@@ -19,11 +19,12 @@ public class Generate {
   private readonly byte[] _template;
   private readonly bool _isDraft;
   private readonly bool _interactive;
-  private readonly List<byte[]> _copies = new List<byte[]>();
+  private readonly List<Dictionary<string, string>> _copies = new List<Dictionary<string, string>>();
 
   /// <summary>
-  /// With interactive the fields stay fillable and hold the values; without it the values are
-  /// drawn on the pages and the fields are removed. A draft gets DRAFT on every page.
+  /// With interactive the fields that Save writes stay fillable and hold the values; without it,
+  /// and always in SaveToFiles, the values are drawn on the pages and the fields are removed. A
+  /// draft gets DRAFT on every page.
   /// </summary>
   public Generate(Stream template, bool isDraft, bool interactive) {
     if(template == null) {
@@ -39,15 +40,23 @@ public class Generate {
 
 
   /// <summary>
-  /// Adds a filled copy of the template. A field takes the value of the FieldData of its name;
-  /// names that no field has are passed over, and a field with no FieldData stays empty.
+  /// Adds a copy of the template to fill with the data. A field takes the value of the FieldData of
+  /// its name; names that no field has are passed over, and a field with no FieldData stays empty.
   /// </summary>
   public void ApplyDataToPage(List<FieldData> data) {
     var values = new Dictionary<string, string>();
     foreach(var fieldData in data) {
       values[fieldData.Name] = Text(fieldData);
     }// end foreach()
+    _copies.Add(values);
+  }// end ApplyDataToPage()
 
+
+  /// <summary>
+  /// Fills a copy of the template with the values: in the fields when interactive, else drawn on
+  /// the pages, whose fields are then removed.
+  /// </summary>
+  private byte[] Fill(Dictionary<string, string> values, bool interactive) {
     var copy = PdfReader.Open(new MemoryStream(_template), PdfDocumentOpenMode.Modify);
     SetPrintableOptions(copy);
     var font = new XFont(DejaVuFontResolver.FamilyName, 8);
@@ -65,7 +74,7 @@ public class Generate {
           if(field == null || !values.TryGetValue(field.Elements.GetString("/T"), out var text)) {
             continue;
           }// end if()
-          if(_interactive) {
+          if(interactive) {
             field.Elements["/V"] = new PdfString(text, PdfStringEncoding.Unicode);
           }
           else {
@@ -74,22 +83,22 @@ public class Generate {
               new XRect(rect.X1 + 2, page.Height.Point - rect.Y2, rect.Width - 4, rect.Height), XStringFormats.CenterLeft);
           }// end if()
         }// end for()
-        if(!_interactive) {
+        if(!interactive) {
           page.Elements.Remove("/Annots");
         }// end if()
       }// end using()
     }// end foreach()
 
-    if(_interactive) {
-      copy.AcroForm?.Elements.SetBoolean("/NeedAppearances", true);
+    if(interactive) {
+      copy.Internals.Catalog.Elements.GetDictionary("/AcroForm")?.Elements.SetBoolean("/NeedAppearances", true);
     }
     else {
       copy.Internals.Catalog.Elements.Remove("/AcroForm");
     }// end if()
     var output = new MemoryStream();
     copy.Save(output);
-    _copies.Add(output.ToArray());
-  }// end ApplyDataToPage()
+    return output.ToArray();
+  }// end Fill()
 
 
   /// <summary>
@@ -101,7 +110,7 @@ public class Generate {
     SetPrintableOptions(document);
     var fields = new PdfArray(document);
     for(int copyNo = 1; copyNo <= _copies.Count; ++copyNo) {
-      var copy = PdfReader.Open(new MemoryStream(_copies[copyNo - 1]), PdfDocumentOpenMode.Import);
+      var copy = PdfReader.Open(new MemoryStream(Fill(_copies[copyNo - 1], _interactive)), PdfDocumentOpenMode.Import);
       var parent = new PdfDictionary(document);
       var kids = new PdfArray(document);
       foreach(var page in copy.Pages) {
@@ -144,14 +153,15 @@ public class Generate {
 
 
   /// <summary>
-  /// Writes each filled copy to a temporary PDF of its own and returns the paths in order. The
-  /// caller removes the files.
+  /// Writes each copy to a temporary PDF of its own, for the printer, and returns the paths in
+  /// order. A printed page has no fields, so the values are drawn on the pages even when
+  /// interactive. The caller removes the files.
   /// </summary>
   public List<string> SaveToFiles() {
     var paths = new List<string>();
     foreach(var copy in _copies) {
       var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
-      File.WriteAllBytes(path, copy);
+      File.WriteAllBytes(path, Fill(copy, false));
       paths.Add(path);
     }// end foreach()
     return paths;

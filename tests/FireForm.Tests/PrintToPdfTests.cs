@@ -62,8 +62,11 @@ namespace FireForm.Tests
                 Assert.Contains("Austin, TX 78701 US", printed.Pages[1]);
             }
 
-            Assert.Equal(3, Print(new Print_5181_1098T_2026_Backer(), Forms(3), PrintParameters.FormKindEnum.Form, PrintParameters.PrintTypeEnum.Flattened).PageCount);
-            Assert.Equal(3, Print(new Print_5181_1098T_2026_Backer(), Forms(3), PrintParameters.FormKindEnum.Page, PrintParameters.PrintTypeEnum.Flattened).PageCount);
+            foreach (var type in new[] { PrintParameters.PrintTypeEnum.Flattened, PrintParameters.PrintTypeEnum.Interactive })
+            {
+                Assert.Equal(3, Print(new Print_5181_1098T_2026_Backer(), Forms(3), PrintParameters.FormKindEnum.Form, type).PageCount);
+                Assert.Equal(3, Print(new Print_5181_1098T_2026_Backer(), Forms(3), PrintParameters.FormKindEnum.Page, type).PageCount);
+            }
         }
 
         [Fact]

@@ -25,11 +25,11 @@ namespace FireForm.Tests
         /// Prints and waits, at most a minute, for the jobs' PDFs; returns the text of each with the
         /// position of every word.
         /// </summary>
-        private static List<string> PrintAndCollect(List<object> forms, PointF offset, int jobs)
+        private static List<string> PrintAndCollect(List<object> forms, PointF offset, int jobs, PrintParameters.PrintTypeEnum type = PrintParameters.PrintTypeEnum.Flattened)
         {
             Directory.CreateDirectory(OutputFolder);
             var before = new HashSet<string>(Directory.GetFiles(OutputFolder));
-            new Print_5181_1098T_2026_FrVwng().Print(forms, new PrintParameters { PrePrintedOffset = offset });
+            new Print_5181_1098T_2026_FrVwng().Print(forms, new PrintParameters { PrePrintedOffset = offset, PrintType = type });
 
             var deadline = DateTime.UtcNow.AddSeconds(60);
             List<string> printed;
@@ -61,7 +61,7 @@ namespace FireForm.Tests
             ((FireFormData.Forms2026._1098_T)forms[1]).STUDENTS_Name1_ = "Second";
 
             var plain = PrintAndCollect(forms, PointF.Empty, 2);
-            var moved = PrintAndCollect(forms, new PointF(36, 18), 2);
+            var moved = PrintAndCollect(forms, new PointF(36, 18), 2, PrintParameters.PrintTypeEnum.Interactive);
 
             Assert.Contains(moved, page => page.Contains(">Ann</word>"));
             Assert.Contains(moved, page => page.Contains(">Second</word>"));
