@@ -14,8 +14,8 @@ namespace FireForm.Tests
     {
         public PdfReading(Stream pdf)
         {
-            Bytes = ((MemoryStream)pdf).ToArray();
-            var document = PdfReader.Open(new MemoryStream(Bytes), PdfDocumentOpenMode.Import);
+            var bytes = ((MemoryStream)pdf).ToArray();
+            var document = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Import);
             PageCount = document.PageCount;
             var acroForm = document.Internals.Catalog.Elements.GetDictionary("/AcroForm");
             var fields = acroForm?.Elements.GetArray("/Fields");
@@ -23,10 +23,13 @@ namespace FireForm.Tests
             {
                 ReadField(fields.Elements.GetDictionary(i), "");
             }
-            Pages = PageText(Bytes);
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, bytes);
+            var pages = PdfToText("-layout", path).Split('\f');
+            File.Delete(path);
+            Pages = pages.Take(pages.Length - 1).ToList();
         }
 
-        public byte[] Bytes { get; }
         public int PageCount { get; }
         public Dictionary<string, string> Fields { get; } = new Dictionary<string, string>();
         public List<string> Pages { get; }
@@ -46,17 +49,15 @@ namespace FireForm.Tests
         }
 
         /// <summary>
-        /// The text of each page, through Debian's pdftotext.
+        /// The text of a PDF file through Debian's pdftotext, with the option given; a form feed
+        /// ends each page.
         /// </summary>
-        public static List<string> PageText(byte[] pdf)
+        public static string PdfToText(string option, string path)
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllBytes(path, pdf);
-            var process = Process.Start(new ProcessStartInfo("pdftotext", new[] { "-layout", path, "-" }) { RedirectStandardOutput = true });
+            var process = Process.Start(new ProcessStartInfo("pdftotext", new[] { option, path, "-" }) { RedirectStandardOutput = true });
             string text = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            File.Delete(path);
-            return text.Split('\f').Take(text.Split('\f').Length - 1).ToList();
+            return text;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -39,13 +38,7 @@ namespace FireForm.Tests
             }
             Assert.Equal(jobs, printed.Count);
             Thread.Sleep(500);
-            return printed.Select(path =>
-            {
-                var process = Process.Start(new ProcessStartInfo("pdftotext", new[] { "-bbox", path, "-" }) { RedirectStandardOutput = true });
-                string text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return text;
-            }).ToList();
+            return printed.Select(path => PdfReading.PdfToText("-bbox", path)).ToList();
         }
 
         private static PointF WordPosition(IEnumerable<string> pages, string word)
