@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using FireFormData.Forms2026;
 using FireFormInterfaces;
@@ -38,7 +39,17 @@ namespace FireForm.Tests
             second.TIN_verification_ = null;
             second.Payments_received_ = null;
             second.VOID_ = false;
-            Assert.True(Operations().Insert(new List<object> { first, second, "not a form" }).Success);
+            var culture = CultureInfo.CurrentCulture;
+            // A machine that writes amounts as 1250,50 stores the same values.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Operations().Insert(new List<object> { first, second, "not a form" }).Success);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var loaded = new[] { new _1098_T { Id = 101 }, new _1098_T { Id = 102 }, new _1098_T { Id = 199, STUDENTS_Name1_ = "Kept" } };
             var result = SelectInto(loaded);

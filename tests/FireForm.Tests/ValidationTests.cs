@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using FireFormData.Forms2026;
 using FireFormPDF;
 using Xunit;
@@ -18,19 +20,24 @@ namespace FireForm.Tests
         }
 
         [Fact]
-        public void HarmlessMistakesAreReportedByField()
+        public async Task HarmlessMistakesAreReportedByField()
         {
             var form = SampleForms.Filled(7);
             form.STUDENTS_TIN_ = "";
             form.FILERS_zip_ = "7870";
             form.Payments_received_ = -5m;
+            // A mistyped address with no dot in its domain is answered at once, not after hours.
+            form.Recipient_email_ = "ann@universityofhoustonclearlakecampus";
 
-            var result = form.Validate();
+            var validation = Task.Run(form.Validate);
+            Assert.Same(validation, await Task.WhenAny(validation, Task.Delay(TimeSpan.FromSeconds(30))));
+            var result = await validation;
 
             Assert.False(result.IsValid);
             Assert.Equal("{ \"FILERS_zip_\":\"Please enter a valid ZIP code.\", \"STUDENTS_TIN_\":\"This field is required.\", "
+                + "\"Recipient_email_\":\"Please enter a valid email.\", "
                 + "\"Payments_received_\":\"Please enter a valid amount.\", \"isPayerValid\":\"false\", \"isRecipientValid\":\"false\", "
-                + "\"form\":\"Please enter a valid ZIP code.|This field is required.|Please enter a valid amount.\" }", result.Errors);
+                + "\"form\":\"Please enter a valid ZIP code.|This field is required.|Please enter a valid email.|Please enter a valid amount.\" }", result.Errors);
             // A second call starts from a clean list.
             Assert.Equal(result.Errors, form.Validate().Errors);
         }

@@ -505,7 +505,7 @@ namespace FireFormData.Forms2026
 			// Parentheses, hyphens and spaces are allowed.
 			ValidateTrue(!payer.PhoneNumber.IsEmpty() && ((payer.Country.IsEmpty() || payer.Country.IsEqual("US") || payer.Country.IsEqual("CA")) && !payer.PhoneNumber.IsMatch(@"^(?!\(?111\)?-? *(111)-? *-?(1111))(?!\(?222\)?-? *(222)-? *-?(2222))(?!\(?333\)?-? *(333)-? *-?(3333))(?!\(?444\)?-? *(444)-? *-?(4444))(?!\(?555\)?-? *(555)-? *-?(5555))(?!\(?666\)?-? *(666)-? *-?(6666))(?!\(?777\)?-? *(777)-? *-?(7777))(?!\(?888\)?-? *(888)-? *-?(8888))(?!\(?999\)?-? *(999)-? *-?(9999))(?!\(?987\)?-? *(654)-? *-?(3210))(?!\(?123\)?-? *(456)-? *-?(7890))(?!\(?000\)?)\(?\d{3}\)?-? *(?!000)\d{3}-? *-?\d{4}$")), "Please enter a valid phone number.", new[] { PayerToField("PhoneNumber") });
 
-			ValidateTrue(!payer.Email.IsEmpty() && !payer.Email.IsMatch(@"^(([A-Za-z0-9~!#$%^&*_+{}|?’=/`](\.|-|\+){0,1})+[A-Za-z0-9~!#$%^&*_+{}|?’=/`]|[A-Za-z0-9])\@([A-Za-z0-9])+((-){0,1}[A-Za-z0-9]+)+((\.){1}[A-Za-z0-9]+)+$"), "Please enter a valid email.", new[] { PayerToField("Email") });
+			ValidateTrue(!payer.Email.IsEmpty() && !payer.Email.IsMatch(@"^(([A-Za-z0-9~!#$%^&*_+{}|?’=/`](\.|-|\+){0,1})+[A-Za-z0-9~!#$%^&*_+{}|?’=/`]|[A-Za-z0-9])\@([A-Za-z0-9])((-){0,1}[A-Za-z0-9])+((\.){1}[A-Za-z0-9]+)+$"), "Please enter a valid email.", new[] { PayerToField("Email") });
 
 			if (this is I_1099_MISC || this is I_1099_NEC || this is I_1099_B || this is I_1099_DIV || this is I_1099_INT || this is I_1099_R || this is I_1099_G)
 			{
@@ -614,7 +614,7 @@ namespace FireFormData.Forms2026
 			// or hyphens, or up to 20 of those without the "+".
 			ValidateTrue(!recipient.PhoneNumber.IsEmpty() && ((recipient.Country.IsEmpty() || (!recipient.Country.IsEqual("US") && !recipient.Country.IsEqual("CA"))) && !recipient.PhoneNumber.IsMatch(@"^([+][\d\s\(\)-]{1,19}|[\d\s\(\)-]{1,20})$")), "Please enter a valid phone number.", new[] { RecipientToField("PhoneNumber") });
 
-			ValidateTrue(!recipient.Email.IsEmpty() && !recipient.Email.IsMatch(@"^(([A-Za-z0-9~!#$%^&*_+{}|?’=/`](\.|-|\+){0,1})+[A-Za-z0-9~!#$%^&*_+{}|?’=/`]|[A-Za-z0-9])\@([A-Za-z0-9])+((-){0,1}[A-Za-z0-9]+)+((\.){1}[A-Za-z0-9]+)+$"), "Please enter a valid email.", new[] { RecipientToField("Email") });
+			ValidateTrue(!recipient.Email.IsEmpty() && !recipient.Email.IsMatch(@"^(([A-Za-z0-9~!#$%^&*_+{}|?’=/`](\.|-|\+){0,1})+[A-Za-z0-9~!#$%^&*_+{}|?’=/`]|[A-Za-z0-9])\@([A-Za-z0-9])((-){0,1}[A-Za-z0-9])+((\.){1}[A-Za-z0-9]+)+$"), "Please enter a valid email.", new[] { RecipientToField("Email") });
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using FireFormInterfaces;
 using FireFormInterfaces.Forms2026;
@@ -559,7 +560,8 @@ namespace FireFormData.Forms2026
                 // Columns are added in the table type's order, which is what lets the rows line up
                 // with the server type. They are added without a data type, so each one is a
                 // string column, and booleans and decimals are converted to text here and
-                // converted back by the server.
+                // converted back by the server. Amounts are written in the invariant culture,
+                // "1250.50", which the server reads whatever this machine's culture is.
                 dataTable.Columns.Add(columnName);
                 columnNameHashset.Add(columnName);
             }
@@ -697,17 +699,17 @@ namespace FireFormData.Forms2026
 
                 if (columnNameHashset.Contains("Payments_received_"))
                 {
-                    rowData["Payments_received_"] = dataItem.Payments_received_;
+                    rowData["Payments_received_"] = dataItem.Payments_received_?.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (columnNameHashset.Contains("Adjustments_prior_year_"))
                 {
-                    rowData["Adjustments_prior_year_"] = dataItem.Adjustments_prior_year_;
+                    rowData["Adjustments_prior_year_"] = dataItem.Adjustments_prior_year_?.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (columnNameHashset.Contains("Adjustments_scholarships_"))
                 {
-                    rowData["Adjustments_scholarships_"] = dataItem.Adjustments_scholarships_;
+                    rowData["Adjustments_scholarships_"] = dataItem.Adjustments_scholarships_?.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (columnNameHashset.Contains("includes_amounts_"))
@@ -736,12 +738,12 @@ namespace FireFormData.Forms2026
 
                 if (columnNameHashset.Contains("Scholarships_grants_"))
                 {
-                    rowData["Scholarships_grants_"] = dataItem.Scholarships_grants_;
+                    rowData["Scholarships_grants_"] = dataItem.Scholarships_grants_?.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (columnNameHashset.Contains("contract_reimb_refund_"))
                 {
-                    rowData["contract_reimb_refund_"] = dataItem.contract_reimb_refund_;
+                    rowData["contract_reimb_refund_"] = dataItem.contract_reimb_refund_?.ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (columnNameHashset.Contains("FILERS_Name1_"))
