@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FireFormData.Forms2026;
@@ -17,6 +18,21 @@ namespace FireForm.Tests
             Assert.True(result.IsValid);
             Assert.Equal("{  }", result.Errors);
             Assert.Equal(42, result.Id);
+
+            var culture = CultureInfo.CurrentCulture;
+            // A machine that upper-cases "i" as "İ" still reads a lowercase state code.
+            CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                var lowercase = SampleForms.Filled(43);
+                lowercase.FILERS_state_ = "il";
+                Assert.Equal("IL", lowercase.FILERS_state_);
+                Assert.True(lowercase.Validate().IsValid);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

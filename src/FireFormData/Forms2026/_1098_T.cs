@@ -72,9 +72,9 @@ namespace FireFormData.Forms2026
 		/// Country and state codes are upper-cased on set, so lowercase input like "ca" still
 		/// matches the upper-case code lists used in validation.
 		/// </summary>
-		public string FILERS_country_{ get=> _FILERS_country_ == null ? null : _FILERS_country_.Truncate(20).ToUpper(); set=> _FILERS_country_ = value == null ? null : value.Truncate(20).ToUpper(); }
+		public string FILERS_country_{ get=> _FILERS_country_ == null ? null : _FILERS_country_.Truncate(20).ToUpperInvariant(); set=> _FILERS_country_ = value == null ? null : value.Truncate(20).ToUpperInvariant(); }
 		public string FILERS_city_{ get=> _FILERS_city_ == null ? null : _FILERS_city_.Truncate(35); set=> _FILERS_city_ = value == null ? null : value.Truncate(35); }
-		public string FILERS_state_{ get=> _FILERS_state_ == null ? null : _FILERS_state_.Truncate(2).ToUpper(); set=> _FILERS_state_ = value == null ? null : value.Truncate(2).ToUpper(); }
+		public string FILERS_state_{ get=> _FILERS_state_ == null ? null : _FILERS_state_.Truncate(2).ToUpperInvariant(); set=> _FILERS_state_ = value == null ? null : value.Truncate(2).ToUpperInvariant(); }
 		public string FILERS_zip_{ get=> _FILERS_zip_ == null ? null : _FILERS_zip_.Truncate(12); set=> _FILERS_zip_ = value == null ? null : value.Truncate(12); }
 		public string FILERS_telephone_number_{ get=> _FILERS_telephone_number_ == null ? null : _FILERS_telephone_number_.Truncate(15); set=> _FILERS_telephone_number_ = value == null ? null : value.Truncate(15); }
 		public string FILERS_email_{ get=> _FILERS_email_ == null ? null : _FILERS_email_.Truncate(100); set=> _FILERS_email_ = value == null ? null : value.Truncate(100); }
@@ -88,9 +88,9 @@ namespace FireFormData.Forms2026
 		public string STUDENTS_businessname_{ get=> _STUDENTS_businessname_ == null ? null : _STUDENTS_businessname_.Truncate(40); set=> _STUDENTS_businessname_ = value == null ? null : value.Truncate(40); }
 		public string STUDENTS_address_1_{ get=> _STUDENTS_address_1_ == null ? null : _STUDENTS_address_1_.Truncate(35); set=> _STUDENTS_address_1_ = value == null ? null : value.Truncate(35); }
 		public string STUDENTS_address_2_{ get=> _STUDENTS_address_2_ == null ? null : _STUDENTS_address_2_.Truncate(35); set=> _STUDENTS_address_2_ = value == null ? null : value.Truncate(35); }
-		public string STUDENTS_country_{ get=> _STUDENTS_country_ == null ? null : _STUDENTS_country_.Truncate(2).ToUpper(); set=> _STUDENTS_country_ = value == null ? null : value.Truncate(2).ToUpper(); }
+		public string STUDENTS_country_{ get=> _STUDENTS_country_ == null ? null : _STUDENTS_country_.Truncate(2).ToUpperInvariant(); set=> _STUDENTS_country_ = value == null ? null : value.Truncate(2).ToUpperInvariant(); }
 		public string STUDENTS_city_{ get=> _STUDENTS_city_ == null ? null : _STUDENTS_city_.Truncate(35); set=> _STUDENTS_city_ = value == null ? null : value.Truncate(35); }
-		public string STUDENTS_state_{ get=> _STUDENTS_state_ == null ? null : _STUDENTS_state_.Truncate(17).ToUpper(); set=> _STUDENTS_state_ = value == null ? null : value.Truncate(17).ToUpper(); }
+		public string STUDENTS_state_{ get=> _STUDENTS_state_ == null ? null : _STUDENTS_state_.Truncate(17).ToUpperInvariant(); set=> _STUDENTS_state_ = value == null ? null : value.Truncate(17).ToUpperInvariant(); }
 		public string STUDENTS_zip_{ get=> _STUDENTS_zip_ == null ? null : _STUDENTS_zip_.Truncate(12); set=> _STUDENTS_zip_ = value == null ? null : value.Truncate(12); }
 		public string Recipient_phone_{ get=> _Recipient_phone_ == null ? null : _Recipient_phone_.Truncate(15); set=> _Recipient_phone_ = value == null ? null : value.Truncate(15); }
 		public string Recipient_email_{ get=> _Recipient_email_ == null ? null : _Recipient_email_.Truncate(100); set=> _Recipient_email_ = value == null ? null : value.Truncate(100); }
