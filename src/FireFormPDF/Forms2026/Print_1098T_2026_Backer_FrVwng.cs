@@ -24,7 +24,7 @@ public class Print_1098T_2026_Backer_FrVwng : IPrint, IPhysicalPrint {
   /// Keeps only the objects that implement I_1098_T, in input order. Other objects are dropped
   /// quietly.
   /// </summary>
-  public System.Collections.Generic.List<I_1098_T> ExtractOperableItems(List<Object> objects) {
+  public List<I_1098_T> ExtractOperableItems(List<Object> objects) {
     Type interfaceType = typeof(I_1098_T);
     return objects.Where(q=>interfaceType.IsAssignableFrom(q.GetType()))
         .Select(q=>(I_1098_T)q).ToList();
@@ -44,13 +44,12 @@ public class Print_1098T_2026_Backer_FrVwng : IPrint, IPhysicalPrint {
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
       // The field mapping comes from the concrete _1098_T class.
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    // The 1 passed here matches FORMS_PER_PAGE, so each form fills one page.
-    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    // FORMS_PER_PAGE is 1, so each form fills one page.
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
@@ -82,12 +81,11 @@ public class Print_1098T_2026_Backer_FrVwng : IPrint, IPhysicalPrint {
 
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);

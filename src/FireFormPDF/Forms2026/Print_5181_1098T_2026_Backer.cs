@@ -11,7 +11,7 @@ using FireFormInterfaces.Forms2026;
 namespace FireFormPDF.Forms2026;
 
 /// <summary>
-/// Print layout for 1098-T backers. FORMS_PER_PAGE is 0, and 0 is also the slot count passed to
+/// Print layout for 1098-T backers. FORMS_PER_PAGE is 0, and it is the slot count passed to
 /// FillFormsData below.
 /// </summary>
 [FormType("1098-T")]
@@ -25,7 +25,7 @@ public class Print_5181_1098T_2026_Backer : IPrint, IPhysicalPrint {
   /// Keeps only the objects that implement I_1098_T and drops the rest quietly. Input order is
   /// kept, so pages come out in caller order.
   /// </summary>
-  public System.Collections.Generic.List<I_1098_T> ExtractOperableItems(List<Object> objects) {
+  public List<I_1098_T> ExtractOperableItems(List<Object> objects) {
     Type interfaceType = typeof(I_1098_T);
     return objects.Where(q=>interfaceType.IsAssignableFrom(q.GetType()))
         .Select(q=>(I_1098_T)q).ToList();
@@ -45,14 +45,13 @@ public class Print_5181_1098T_2026_Backer : IPrint, IPhysicalPrint {
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
       // The field mapping comes from the concrete _1098_T class, not from the interface.
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
     // With 0 slots in page mode, the slot loop never runs, so each page list is empty. In per-form
     // mode, 1 >= 0 always holds, so each form gets its own page.
-    var fillData = FillFormsData(parameterData, 0, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
@@ -84,12 +83,11 @@ public class Print_5181_1098T_2026_Backer : IPrint, IPhysicalPrint {
 
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    var fillData = FillFormsData(parameterData, 0, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);

@@ -25,7 +25,7 @@ public class Print_5181_1098T_2026_FrVwng : IPrint, IPhysicalPrint {
   /// Keeps only the objects that implement I_1098_T and drops the rest quietly. Input order is
   /// kept.
   /// </summary>
-  public System.Collections.Generic.List<I_1098_T> ExtractOperableItems(List<Object> objects) {
+  public List<I_1098_T> ExtractOperableItems(List<Object> objects) {
     Type interfaceType = typeof(I_1098_T);
     return objects.Where(q=>interfaceType.IsAssignableFrom(q.GetType()))
         .Select(q=>(I_1098_T)q).ToList();
@@ -45,14 +45,12 @@ public class Print_5181_1098T_2026_FrVwng : IPrint, IPhysicalPrint {
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
       // The field mapping comes from the concrete _1098_T class.
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    // The 1 passed here matches FORMS_PER_PAGE. With 3 forms, the result is 3 pages, each with
-    // slot-1 field names.
-    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    // FORMS_PER_PAGE is 1. With 3 forms, the result is 3 pages, each with slot-1 field names.
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
@@ -84,12 +82,11 @@ public class Print_5181_1098T_2026_FrVwng : IPrint, IPhysicalPrint {
 
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    var fillData = FillFormsData(parameterData, 1, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);

@@ -24,7 +24,7 @@ public class Print_5181_1098T_2026_OUTPUT : IPrint, IPhysicalPrint {
   /// Keeps only the objects that implement I_1098_T, in input order. That order decides which slot
   /// each form lands in.
   /// </summary>
-  public System.Collections.Generic.List<I_1098_T> ExtractOperableItems(List<Object> objects) {
+  public List<I_1098_T> ExtractOperableItems(List<Object> objects) {
     Type interfaceType = typeof(I_1098_T);
     return objects.Where(q=>interfaceType.IsAssignableFrom(q.GetType()))
         .Select(q=>(I_1098_T)q).ToList();
@@ -44,14 +44,13 @@ public class Print_5181_1098T_2026_OUTPUT : IPrint, IPhysicalPrint {
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
       // The field mapping comes from the concrete _1098_T class.
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    // The 3 passed here matches FORMS_PER_PAGE. With 7 forms in per-form mode, the pages hold 3, 3
-    // and 1 forms. In page mode, each form gets its own page, copied into all three slots.
-    var fillData = FillFormsData(parameterData, 3, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    // FORMS_PER_PAGE is 3. With 7 forms in per-form mode, the pages hold 3, 3 and 1 forms. In page
+    // mode, each form gets its own page, copied into all three slots.
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
@@ -83,12 +82,11 @@ public class Print_5181_1098T_2026_OUTPUT : IPrint, IPhysicalPrint {
 
     var parameterData = new List<List<FieldData>>();
     foreach(var formInterface in operableForms) {
-      var formData = (object)formInterface as _1098_T;
-      var destinationData = formData.ToFieldData();
-      parameterData.Add(destinationData);
+      var formData = formInterface as _1098_T;
+      parameterData.Add(formData.ToFieldData());
     }// end foreach()
 
-    var fillData = FillFormsData(parameterData, 3, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
+    var fillData = FillFormsData(parameterData, FORMS_PER_PAGE, parameters.FormKind==PrintParameters.FormKindEnum.Page, parameters.DefaultData);
 
     Assembly asm = Assembly.GetExecutingAssembly();
     var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
