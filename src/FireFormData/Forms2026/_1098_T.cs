@@ -13,7 +13,7 @@ using FireFormPDF;
 
 namespace FireFormData.Forms2026
 {
-	[FormYear((short)(2026))]
+	[FormYear(2026)]
 	[FormType("1098-T")]
 	[DataObject]
 	[DataOperationClass(typeof(_1098_T_DatabaseOperations))]
@@ -349,7 +349,7 @@ namespace FireFormData.Forms2026
 
 			// Only failed results are kept, grouped by field name. A rule that names several
 			// fields adds one entry per field, so its message shows up under each of those fields.
-			IEnumerable<IGrouping<string,ValidatorResult>> groupedErrors = _formErrors.Where(q => !q.IsValid).GroupBy(q => q.Field).Select(g=>g);
+			IEnumerable<IGrouping<string,ValidatorResult>> groupedErrors = _formErrors.Where(q => !q.IsValid).GroupBy(q => q.Field);
 			foreach (var field in groupedErrors)
 			{
 				// Since we are iterating over an error, the whole is false
@@ -406,8 +406,7 @@ namespace FireFormData.Forms2026
 			// With no errors it is "{  }".
 			string errors = "{ " + string.Join(", ", fieldValidatorList) + " }";
 			
-			var result = new ValidationResult(Id, valid, errors);
-			return result;
+			return new ValidationResult(Id, valid, errors);
 		}
 
 		private void FormValidation()

@@ -118,8 +118,7 @@ namespace FireFormData.Forms2026
             var type = typeof(I_1098_T);
             // Items that are not I_1098_T are silently dropped, so the count sent can be smaller
             // than the count passed in. A null item throws on GetType.
-            var convertedItems = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
-            return convertedItems;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
         }
 
         /// <summary>
@@ -129,8 +128,7 @@ namespace FireFormData.Forms2026
         public List<object> ExtractOperableItems(List<object> objects)
         {
             var type = typeof(I_1098_T);
-            var convertedItems = objects.Where(q => type.IsAssignableFrom(q.GetType())).ToList();
-            return convertedItems;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).ToList();
         }
 
         private void CheckConnection()
@@ -1110,9 +1108,7 @@ namespace FireFormData.Forms2026
 
             // INSERT ... SELECT pulls every row from @rows in a single statement. Id is inserted
             // from the input, so it is supplied by the caller and not generated here.
-            string sql = sql1 + sql2 + " FROM @rows";
-
-            return sql;
+            return sql1 + sql2 + " FROM @rows";
         }
 
         /// <summary>
@@ -1333,9 +1329,7 @@ namespace FireFormData.Forms2026
             }
 
             sql1 = sql1.Substring(0, sql1.Length - 2);
-            string sql = sql1 + sql2 + sql3;
-
-            return sql;
+            return sql1 + sql2 + sql3;
         }
 
         /// <summary>
@@ -1556,9 +1550,7 @@ namespace FireFormData.Forms2026
             }
 
             sql1 = sql1.Substring(0, sql1.Length - 2);
-            string sql = sql1 + sql2 + sql3;
-
-            return sql;
+            return sql1 + sql2 + sql3;
         }
 
         private string GetDeleteSql()
@@ -1568,9 +1560,7 @@ namespace FireFormData.Forms2026
             string sql2 = "FROM [Forms2026].[1098-T] a INNER JOIN @rows b ";
             string sql3 = "ON a.[Id] = b.Id";
 
-            string sql = sql1 + sql2 + sql3;
-
-            return sql;
+            return sql1 + sql2 + sql3;
         }
 
         /// <summary>
