@@ -359,7 +359,7 @@ namespace FireFormData.Forms2026
 				List<string> variableMessages = new List<string>();
 				// Inside one field, a message given by two rules appears once. The same text is
 				// also collected once for the whole form.
-				foreach (FireFormInterfaces.ValidatorResult validator in field.Distinct())
+				foreach (ValidatorResult validator in field.Distinct())
 				{
 					//Create unique list of validations
 					if (!variableMessages.Contains(validator.Message))
